@@ -1,18 +1,10 @@
 using System;
 using System.Windows.Forms;
-using AICtrl;
-using iniComment;
 using System.IO.Ports;
 using System.Resources;
 using Utility;
 using IOLoader;
-using Modbus;
 using IOModule;
-using DICtrl;
-using DOCtrl;
-using DICntCtrl;
-using AIAlarmCtrl;
-using TemperOffsetCtrl;
 namespace LANNOTRA
 {
 	public class RTD : IPlugin

@@ -1030,6 +1030,28 @@ namespace LANNOTRA
                 EventCenter.Raise(ex.Message, "Exception at SaveUILanguage");
             }
         }
+        /// <summary>
+        /// Reads the captions stored for this ID in the current language and sets the Text of each
+        /// control of the form with that name.
+        /// </summary>
+        private void LoadUILanguage()
+        {
+            ArrayList name = new ArrayList();
+            ArrayList value = new ArrayList();
+            try
+            {
+                Document.LoadUILanguage(ID, Document.Language, name, value);
+                for (int iIdx = 0; iIdx < name.Count; iIdx++)
+                {
+                    foreach (Control ctrl in this.Controls.Find((string)name[iIdx], true))
+                        ctrl.Text = (string)value[iIdx];
+                }
+            }
+            catch (Exception ex)
+            {
+                EventCenter.Raise(ex.Message, "Exception at LoadUILanguage");
+            }
+        }
         #endregion
 
         /// <summary>
