@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using System.Windows.Forms;
@@ -16,17 +17,18 @@ namespace Tests
 
 	/// <summary>
 	/// Opens the dialog as the host does (the example's CIO on the module stand-in, RTD.Execute) and
-	/// drives it from a WinForms timer: once the monitor runs, one step a tick, then Exit. Every
-	/// message box is closed and its caption and text are kept in messages.
+	/// drives it with WinForms timers: once the monitor runs, one step a tick, then Exit. Every
+	/// message box is closed and its caption and text are kept in messages; a step's exception is
+	/// thrown when the dialog has closed.
 	/// </summary>
 	public class Dialog
 	{
 		public CIO io;
 		public BusModule module;
-		public ArrayList messages = new ArrayList();
+		public List<string> messages = new List<string>();
 		private Step[] steps;
 		private int next = 0, ticks = 0;
-		private bool busy = false;
+		private Exception error;
 
 		public Dialog(params string[] args)
 		{
@@ -45,49 +47,63 @@ namespace Tests
 			File.Delete(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Remote.ini"));
 		}
 
+		/// <summary>
+		/// Opens the dialog and returns when it is closed. Message boxes are closed by a timer of
+		/// their own, as a timer's tick is not raised again while a step of it is running.
+		/// </summary>
 		public void Run(params Step[] steps)
 		{
 			this.steps = steps;
-			Timer timer = new Timer();
-			timer.Interval = 150;
-			timer.Tick += new EventHandler(OnTick);
-			timer.Start();
+			Timer closer = new Timer();
+			closer.Interval = 100;
+			closer.Tick += new EventHandler(CloseMessages);
+			Timer driver = new Timer();
+			driver.Interval = 150;
+			driver.Tick += new EventHandler(NextStep);
+			closer.Start();
+			driver.Start();
 			new RTD().Execute(io, io.isOffline);
-			timer.Dispose();
+			closer.Dispose();
+			driver.Dispose();
+			if (error != null) throw new Exception("Step " + next + " failed", error);
 		}
 
-		private void OnTick(object sender, EventArgs e)
+		private void CloseMessages(object sender, EventArgs e)
 		{
-			ArrayList forms = new ArrayList(Application.OpenForms);
-			Form dialog = null;
-			foreach (Form form in forms)
+			foreach (Form form in new ArrayList(Application.OpenForms))
 			{
-				if (form is UI_RTD)
-				{
-					dialog = form;
-					continue;
-				}
+				if (form is UI_RTD) continue;
 				FieldInfo text = form.GetType().GetField("msgbox_text", BindingFlags.NonPublic | BindingFlags.Instance);
 				messages.Add(form.Text + ": " + (text == null ? "" : text.GetValue(form)));
 				form.Close();
+			}
+		}
+
+		private void NextStep(object sender, EventArgs e)
+		{
+			foreach (Form dialog in new ArrayList(Application.OpenForms))
+			{
+				if (!(dialog is UI_RTD) || !(bool)typeof(UI_RTD).GetField("activated", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(dialog) && ++ticks < 100) continue;
+				try
+				{
+					if (next < steps.Length && ticks < 100)
+					{
+						steps[next++](dialog);
+						return;
+					}
+				}
+				catch (Exception ex)
+				{
+					error = ex;
+				}
+				((Button)Find(dialog, "btnExit")).PerformClick();
 				return;
 			}
-			if (dialog == null || busy || !(bool)Field(dialog, "activated") && ++ticks < 100) return;
-			busy = true;
-			if (next < steps.Length && ticks < 100)
-				steps[next++](dialog);
-			else
-				((Button)Find(dialog, "btnExit")).PerformClick();
-			busy = false;
 		}
 
 		public static Control Find(Form form, string name)
 		{
 			return form.Controls.Find(name, true)[0];
-		}
-		public static object Field(object target, string name)
-		{
-			return target.GetType().GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(target);
 		}
 	}
 }
