@@ -25,6 +25,12 @@ namespace Tests
 				pages += page.Text + ",";
 			return pages;
 		}
+		/// <summary>Type code (its hex), data format, filter and sample rate as the lists show them.</summary>
+		private static string Lists(Form f)
+		{
+			return Dialog.Find(f, "cboTypeCode").Text.Substring(1, 2) + " " + ((ComboBox)Dialog.Find(f, "cboDataFormat")).SelectedIndex
+				+ " " + ((ComboBox)Dialog.Find(f, "cboInputFilter")).SelectedIndex + " " + ((ComboBox)Dialog.Find(f, "cboSample")).SelectedIndex;
+		}
 		private static bool Has(Form f, string name)
 		{
 			return f.Controls.Find(name, true).Length > 0;
@@ -70,19 +76,10 @@ namespace Tests
 			d.module.TT = 0x23;
 			d.module.FF = 0x82;
 			d.module.sample = 1;
-			string typeCode = null;
-			int format = -1, filter = -1, sample = -1;
-			d.Run(delegate(Form f)
-			{
-				typeCode = Dialog.Find(f, "cboTypeCode").Text;
-				format = ((ComboBox)Dialog.Find(f, "cboDataFormat")).SelectedIndex;
-				filter = ((ComboBox)Dialog.Find(f, "cboInputFilter")).SelectedIndex;
-				sample = ((ComboBox)Dialog.Find(f, "cboSample")).SelectedIndex;
-			});
-			Assert.StartsWith("[23]", typeCode);
-			Assert.Equal(2, format);
-			Assert.Equal(1, filter);
-			Assert.Equal(1, sample);
+			string lists = null;
+			int format = -1;
+			d.Run(delegate(Form f) { lists = Lists(f); });
+			Assert.Equal("23 2 1 1", lists);
 			Assert.Empty(d.messages);
 
 			// In Modbus the list is [format 2, format 0].
@@ -100,8 +97,7 @@ namespace Tests
 		public void SettingWritesConfigurationToModule()
 		{
 			Dialog d = new Dialog("7013P", "B209");
-			string typeCode = null;
-			int format = -1, filter = -1, sample = -1;
+			string lists = null;
 			d.Run(delegate(Form f)
 			{
 				ComboBox cboTypeCode = (ComboBox)Dialog.Find(f, "cboTypeCode");
@@ -110,20 +106,11 @@ namespace Tests
 				((ComboBox)Dialog.Find(f, "cboInputFilter")).SelectedIndex = 1;
 				((ComboBox)Dialog.Find(f, "cboSample")).SelectedIndex = 1;
 				((Button)Dialog.Find(f, "btnSetting")).PerformClick();
-			}, delegate(Form f)
-			{
-				typeCode = Dialog.Find(f, "cboTypeCode").Text;
-				format = ((ComboBox)Dialog.Find(f, "cboDataFormat")).SelectedIndex;
-				filter = ((ComboBox)Dialog.Find(f, "cboInputFilter")).SelectedIndex;
-				sample = ((ComboBox)Dialog.Find(f, "cboSample")).SelectedIndex;
-			});
+			}, delegate(Form f) { lists = Lists(f); });
 			Assert.Equal(0x2A, d.module.TT);
 			Assert.Equal(0x83, d.module.FF);
 			Assert.Equal(1, d.module.sample);
-			Assert.StartsWith("[2A]", typeCode);
-			Assert.Equal(3, format);
-			Assert.Equal(1, filter);
-			Assert.Equal(1, sample);
+			Assert.Equal("2A 3 1 1", lists);
 
 			// A refused write is reported and closes the dialog.
 			d = new Dialog("7013P", "B209");
