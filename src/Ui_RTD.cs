@@ -20,10 +20,9 @@ namespace LANNOTRA
         public string assemVer = String.Empty;
 
         /// <summary>
-        /// Static, so every UI_RTD instance shares the last CIO passed to a constructor or to
-        /// LoadConfig.
+        /// The CIO passed to this window's constructor or to LoadConfig.
         /// </summary>
-        private static CIO gIO;
+        private CIO gIO;
         private ConfigCtrl ioConfig;
         private AICtrl ai;
         private TemperOffsetCtrl temper;
@@ -295,8 +294,13 @@ namespace LANNOTRA
                         supportDelay = true;
                     if (fw >= 0xB107)
                         supportParity = true;
-                    for (int i = 0; i < 4; i++)
-                        cboDataFormat.Items.Add(Var.formatString[i]);
+                    if (gIO.useProtocol < 1)
+                    {
+                        for (int i = 0; i < 4; i++)
+                            cboDataFormat.Items.Add(Var.formatString[i]);
+                    }
+                    else
+                        cboDataFormat.Items.Add(Var.formatString[2]);
                     this.supportModEng = false;
                     // A single module-wide type code, held in slot 0.
                     this.useChannelTypeCode = new byte[1];
@@ -358,13 +362,15 @@ namespace LANNOTRA
                         supportParity = true;
                     if (fw >= 0xB200)
                         supportDelay = true;
-                    // Only protocol 0 fills the data-format list for this model. For any other
-                    // protocol the list stays empty.
+                    // Protocol 0 lists all four data formats; any other protocol lists format 2
+                    // alone.
                     if (gIO.useProtocol < 1)
                     {
                         for (int i = 0; i < 4; i++)
                             cboDataFormat.Items.Add(Var.formatString[i]);
                     }
+                    else
+                        cboDataFormat.Items.Add(Var.formatString[2]);
                     this.supportModEng = false;
                     if (fw >= 0xB109)
                     {
@@ -705,9 +711,9 @@ namespace LANNOTRA
             }
             else
             {
-                // The list is [format 2, format 0] here, so FF format 0 maps to index 1 and every
-                // other value maps to index 0.
-                if ((gIO.FF & 3) == 0)
+                // The list is [format 2, format 0] here, or [format 2] alone, so FF format 0 maps
+                // to index 1 where it is listed and every other value maps to index 0.
+                if ((gIO.FF & 3) == 0 && cboDataFormat.Items.Count > 1)
                     cboDataFormat.SelectedIndex = 1;
                 else
                     cboDataFormat.SelectedIndex = 0;
@@ -797,7 +803,8 @@ namespace LANNOTRA
 
         /// <summary>
         /// Writes the module configuration. On single-type-code models the type code comes from the
-        /// selected combo label; on multi-type-code models typeCode stays 0.
+        /// selected combo label, or is the module's TT when none is selected; on multi-type-code
+        /// models typeCode stays 0.
         /// </summary>
         private void btnSetting_Click(object sender, System.EventArgs e)
         {
@@ -806,18 +813,19 @@ namespace LANNOTRA
 
             if (multiTypeCode == false)
             {
-                string selectedTypeCode = (string)cboTypeCode.Items[cboTypeCode.SelectedIndex];
+                string selectedTypeCode = cboTypeCode.SelectedIndex < 0 ? "[" + Utility.Hex(gIO.TT, 2) + "]" : (string)cboTypeCode.Items[cboTypeCode.SelectedIndex];
                 typeCode = Convert.ToByte(selectedTypeCode.Substring(1, 2), 16);
                 useChannelTypeCode[0] = typeCode;
             }
             result = ioConfig.UpdateModuleConfig(typeCode);
 
-            // A non-zero result closes the form. Zero reloads the combos from gIO so they show
-            // what the module now holds.
+            // A non-zero result closes the form and ends here. Zero reloads the combos from gIO so
+            // they show what the module now holds.
             if (result != 0)
             {
                 this.runFlag = false;
                 this.Close();
+                return;
             }
             else
                 LoadConfig(gIO);

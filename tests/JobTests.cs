@@ -3,6 +3,7 @@ using System.IO;
 using System.Windows.Forms;
 
 using IOModule;
+using LANNOTRA;
 using Utility;
 using Xunit;
 
@@ -87,6 +88,9 @@ namespace Tests
 			d.module.FF = 0x02;
 			d.Run(delegate(Form f) { format = ((ComboBox)Dialog.Find(f, "cboDataFormat")).SelectedIndex; });
 			Assert.Equal(0, format);
+			// A 7013 in Modbus lists format 2 alone, and shows it for format 0 too.
+			new Dialog("7013", "B209", "modbus").Run(delegate(Form f) { lists = Lists(f); });
+			Assert.Equal("20 0 0 -1", lists);
 
 			d = new Dialog("7013", "B100", "tt=2A");
 			d.Run();
@@ -100,6 +104,8 @@ namespace Tests
 			string lists = null;
 			d.Run(delegate(Form f)
 			{
+				// A second module's window, opened meanwhile, leaves this one on its own module.
+				new UI_RTD(Example.Program.Create(new string[] { "7033", "B209", "tt=21" }), false).Dispose();
 				ComboBox cboTypeCode = (ComboBox)Dialog.Find(f, "cboTypeCode");
 				cboTypeCode.SelectedIndex = cboTypeCode.FindString("[2A]");
 				((ComboBox)Dialog.Find(f, "cboDataFormat")).SelectedIndex = 3;
@@ -111,6 +117,16 @@ namespace Tests
 			Assert.Equal(0x83, d.module.FF);
 			Assert.Equal(1, d.module.sample);
 			Assert.Equal("2A 3 1 1", lists);
+
+			// A type code that is not listed is kept when the other settings are written.
+			d = new Dialog("7013", "B209", "tt=83");
+			d.Run(delegate(Form f)
+			{
+				((ComboBox)Dialog.Find(f, "cboDataFormat")).SelectedIndex = 3;
+				((Button)Dialog.Find(f, "btnSetting")).PerformClick();
+			});
+			Assert.Equal(0x83, d.module.TT);
+			Assert.Equal(0x03, d.module.FF);
 
 			// A refused write is reported and closes the dialog.
 			d = new Dialog("7013P", "B209");

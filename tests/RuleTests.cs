@@ -34,6 +34,13 @@ namespace Tests
 			Assert.Equal(0x00, afterFormat0);
 			Assert.Equal(0x02, d.module.FF);
 
+			// An 87013 lists format 2 alone, and shows it as its format.
+			d = new Dialog("87013", "B209", "modbus");
+			d.module.FF = 0x02;
+			string shown = null;
+			d.Run(delegate(Form f) { shown = Dialog.Find(f, "cboDataFormat").Text; });
+			Assert.Equal("2's Complement HEX", shown);
+
 			d = new Dialog("7013P", "B209", "modbus", "remote");
 			d.io.useProtocol = 0;
 			d.Run(Choose(0));
