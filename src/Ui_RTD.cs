@@ -119,7 +119,7 @@ namespace LANNOTRA
                 EventCenter.Raise(ex.Message, "Init UI failed ");
             }
         }
-        #region --######################### Event OK
+        #region --######################### Event
         /// <summary>
         /// Protocol 2 is stored as remote protocol 3. The data-format list is rebuilt in the same
         /// order ConfigID uses, so the index mapping in cboDataFormat_SelectedIndexChanged still
@@ -704,7 +704,7 @@ namespace LANNOTRA
                 protocol = gIO.remoteProtocol;
             else
                 protocol = gIO.useProtocol;
-            #region --------------------- Other controls OK
+            #region --------------------- Other controls
             if (protocol < 1)
             {
                 cboDataFormat.SelectedIndex = gIO.FF & 3;
@@ -743,7 +743,7 @@ namespace LANNOTRA
             #endregion
         }
 
-        #region --------------------- Event process Event OK
+        #region --------------------- Event process
         private void btnExit_Click(object sender, System.EventArgs e)
         {
             this.runFlag = false;
@@ -910,7 +910,7 @@ namespace LANNOTRA
         }
         #endregion
 
-        #region --------------------- multi-OK
+        #region --------------------- Module properties and UI language
         /// <summary>
         /// Module firmware as an integer such as 0xB209. All version checks in this form compare
         /// against it.
@@ -1080,7 +1080,7 @@ namespace LANNOTRA
             if (gIO.isRemote)
                 this.lstAbout.Items.Add(this.iniCtrl.assemName + ".dll Version :" + iniCtrl.assemVer);
         }
-        #region --------------------- Save Event OK
+        #region --------------------- Save Event
         private void btnSaveEvent_Click(object sender, System.EventArgs e)
         {
             try
@@ -1146,7 +1146,7 @@ namespace LANNOTRA
             this.tabAIRTD.SelectedIndex = 0;
             EventCenter.ActivatedEvent(gIO.module.ID);
         }
-        #region --------------------- Data format and channel filter OK
+        #region --------------------- Data format and input filter
         /// <summary>
         /// Turns the selected list index into FF bits 0-1: 0 → 00, 1 → bit0, 2 → bit1, 3 → both
         /// bits. In non-zero protocols index 0 means format 2 and index 1 means format 0. Changes
@@ -1155,7 +1155,7 @@ namespace LANNOTRA
         private void cboDataFormat_SelectedIndexChanged(object sender, System.EventArgs e)
         {
             byte uiIndex;
-            #region --------------------- Other controls OK
+            #region --------------------- Other controls
             if (frmActivated == true && activated == true)
             {
                 uiIndex = 00;
@@ -1243,7 +1243,7 @@ namespace LANNOTRA
             }
         }
         #endregion
-		#region --------------------- Windows Code OK
+		#region --------------------- Windows Code
 		protected override void Dispose( bool disposing )
 		{
 			if( disposing )
