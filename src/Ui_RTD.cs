@@ -95,8 +95,7 @@ namespace LANNOTRA
 		/// </summary>
 		public UI_RTD(CIO io, bool ifOffline)
 		{
-            System.Reflection.Assembly execAssembly = System.Reflection.Assembly.GetExecutingAssembly();
-            System.Reflection.AssemblyName assemblyName = execAssembly.GetName();
+            System.Reflection.AssemblyName assemblyName = System.Reflection.Assembly.GetExecutingAssembly().GetName();
             assemName = assemblyName.Name;
             assemVer = assemblyName.Version.ToString();
 
@@ -181,7 +180,6 @@ namespace LANNOTRA
         {
             try
             {
-                string id = this.ID;
                 int fw = Firmware;
 
                 // Any ID containing "15" takes this branch. It is tested before the exact 7013
@@ -422,7 +420,7 @@ namespace LANNOTRA
                     ai = new AICtrl(gIO, OfflineFlag, false, supportChannelTypeCode, useChannelTypeCode);
                     tabAIRTD.TabPages[1].Controls.Add(ai);
                     #endregion
-                    if (id == "7013D")
+                    if (ID == "7013D")
                     {
                         led = new LEDCtrl(gIO, OfflineFlag);
                         this.tabAIRTD.TabPages[1].Controls.Add(led);
@@ -439,7 +437,7 @@ namespace LANNOTRA
                     this.useChannelTypeCode = new byte[1];
                     // Slot 0 starts from the module's current TT so the alarm control has a code
                     // before the first poll.
-                    this.useChannelTypeCode[0] = (byte)gIO.TT;
+                    this.useChannelTypeCode[0] = gIO.TT;
                     this.supportParity = true;
                     this.supportDelay = true;
                     if (gIO.useProtocol < 1)
@@ -506,7 +504,7 @@ namespace LANNOTRA
                     diCnt.Location = new Point(di.Left + di.Width + 10, di.Top);
                     #endregion
 
-                    if (id == "7013PD")
+                    if (ID == "7013PD")
                     {
                         led = new LEDCtrl(gIO, OfflineFlag);
                         this.tabAIRTD.TabPages[1].Controls.Add(led);
@@ -574,7 +572,7 @@ namespace LANNOTRA
                         tabAIRTD.TabPages[1].Controls.Add(ai);
                     #endregion
 
-                        if (id == "7033D")
+                        if (ID == "7033D")
                         {
                             led = new LEDCtrl(gIO, OfflineFlag);
                             this.tabAIRTD.TabPages[1].Controls.Add(led);
@@ -732,7 +730,7 @@ namespace LANNOTRA
                     // shown.
                     if (Convert.ToByte(typeCodeStr.Substring(1, 2), 16) == gIO.TT)
                     {
-                        useChannelTypeCode[0] = (byte)gIO.TT;
+                        useChannelTypeCode[0] = gIO.TT;
                         cboTypeCode.SelectedIndex = iIdx;
                         used = true;
                     }
@@ -859,10 +857,8 @@ namespace LANNOTRA
         }
         public short SetSampleConfig(byte sampleIndex)
         {
-            short rtn = 0;
             CmdDebug cmdTemp = new CmdDebug("SetSampleConfig");
-            rtn = AIProtocol.SetSampleConfig_AI(gIO, ref cmdTemp, sampleIndex);
-            return rtn;
+            return AIProtocol.SetSampleConfig_AI(gIO, ref cmdTemp, sampleIndex);
         }
 
         private void frmRTD_Activated(object sender, System.EventArgs e)
@@ -957,11 +953,10 @@ namespace LANNOTRA
         /// </summary>
         private void SaveUILanguage()
         {
-            string id, text;
+            string text;
             ArrayList name = new ArrayList();
             ArrayList value = new ArrayList();
 
-            string pageName, pageText;
             try
             {
                 foreach (Control tp0 in this.Controls)
@@ -979,11 +974,8 @@ namespace LANNOTRA
                         TabControl tp = (TabControl)tp0;
                         for (int iIdx = 0; iIdx < tp.TabPages.Count; iIdx++)
                         {
-                            pageName = tp.TabPages[iIdx].Name;
-                            pageText = tp.TabPages[iIdx].Text;
-
-                            name.Add(pageName);
-                            value.Add(pageText);
+                            name.Add(tp.TabPages[iIdx].Name);
+                            value.Add(tp.TabPages[iIdx].Text);
 
                             foreach (Control ctrl in tp.TabPages[iIdx].Controls)
                             {
@@ -1004,13 +996,12 @@ namespace LANNOTRA
                                     continue;
                                 }
 
-                                id = ctrl.Name.ToString();
                                 text = ctrl.Text;
                                 // Controls with no text are skipped, so the stored name and value
                                 // lists stay paired.
                                 if (text != "" && text != null)
                                 {
-                                    name.Add(id);
+                                    name.Add(ctrl.Name);
                                     value.Add(text);
                                 }
                             }
@@ -1022,11 +1013,10 @@ namespace LANNOTRA
                     }
                     else
                     {
-                        id = tp0.Name.ToString();
                         text = tp0.Text;
                         if (text != "" && text != null)
                         {
-                            name.Add(id);
+                            name.Add(tp0.Name);
                             value.Add(text);
                         }
                     }
