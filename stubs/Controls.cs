@@ -40,7 +40,7 @@ namespace LANNOTRA
 		{
 			int top = 13 + rows * 22;
 			Label label = new Label();
-			label.Name = Name + "Row" + rows;
+			label.Name = Name + " " + caption;
 			label.Text = caption;
 			label.Location = new Point(8, top + 3);
 			label.Size = new Size(120, 16);
